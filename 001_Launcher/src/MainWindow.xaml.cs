@@ -13,7 +13,6 @@ using System.Reflection;
 using System.Threading.Tasks;
 using System.Windows;
 using System.Windows.Media.Animation;
-using Wpf.Ui.Appearance;
 using Wpf.Ui.Controls;
 
 namespace Launcher

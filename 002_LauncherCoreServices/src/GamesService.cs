@@ -115,9 +115,9 @@ namespace Launcher.Core.Services
         public Status GetStatus(Games game)
         {
             if (!Directory.Exists(PathConstants.GetDirectoryGame(game)))
-                return Status.Install;
+                return Status.Instalar;
 
-            return Status.Update;
+            return Status.Atualizar;
         }
 
         public bool VerificarJogoAberto(Games game)

@@ -57,13 +57,14 @@ namespace Launcher.View.Pages
                 // status becomes Jogar and the next click starts it.
                 if (vm.Status == Status.Atualizar || vm.Status == Status.Instalar)
                 {
+                    bool instalar = vm.Status == Status.Instalar;
+
                     if(vm.Status == Status.Instalar)
                     {
                         vm.Status = Status.Baixando;
                         await TryRecovery();
                     }
 
-                    bool instalar = vm.Status == Status.Instalar;
                     success = await vm.gamesService.ChecarUpdate(Games.Diablo2, vm.Update, true, new Bloqueio(), instalar);
                     vm.Status = success == true ? Status.Jogar : vm.Status;
                     return;
@@ -129,7 +130,7 @@ namespace Launcher.View.Pages
                 case ModoExibicao.Janela:
                     argument = argument + " -w";
                     break;
-                case ModoExibicao.Tela_cheia:
+                case ModoExibicao.TelaCheia:
                     break;
                 default:
                     break;

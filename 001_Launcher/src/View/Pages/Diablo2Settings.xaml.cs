@@ -19,9 +19,9 @@ namespace Launcher.View.Pages
         {
             InitializeComponent();
 
-            // Each item wraps an enum value, so the combo's Text is the enum name, e.g. "PTBR",
+            // Each item wraps an enum value, so the combo's Text is the enum name, e.g. "pt_BR",
             // and that is what gets saved.
-            ComboBoxIdioma.ItemsSource = new[] { Linguagem.PTBR, Linguagem.ENUS, Linguagem.ES }
+            ComboBoxIdioma.ItemsSource = new[] { Linguagem.pt_BR, Linguagem.en_US, Linguagem.ES }
                 .Select(x => new ComboBoxItem { Content = x })
                 .ToList();
 
@@ -60,8 +60,8 @@ namespace Launcher.View.Pages
             // mode whatever was saved.
             LoadMelhoresGraficos(settings.MelhoresGraficos);
 
-            // A null Idioma shows PTBR.
-            ComboBoxIdioma.Text = settings.Idioma ?? Linguagem.PTBR.ToString();
+            // A null Idioma shows pt_BR.
+            ComboBoxIdioma.Text = settings.Idioma ?? Linguagem.pt_BR.ToString();
         }
 
         private void ButtonSavarClick(object sender, RoutedEventArgs e)

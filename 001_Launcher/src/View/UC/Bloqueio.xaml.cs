@@ -2,7 +2,6 @@ using Launcher.Core.Services;
 using Launcher.Share;
 using Launcher.Share.Interfaces;
 using Launcher.Share.ViewModels;
-using Launcher.Share.ViewModels.User;
 using System.Windows;
 using System.Windows.Controls;
 using Wpf.Ui.Controls;
