@@ -99,6 +99,8 @@ namespace Launcher.Tests
 
             Assert.Equal("new", File.ReadAllText(GamePath("Game.exe")));
             Assert.Equal("data", File.ReadAllText(GamePath("Data\\d2data.mpq")));
+
+            Assert.False(await ChecarUpdate(true, false, "1.0", new FilesViewModel { Arquivo = "Game.dll", URL = server.Url + "files/none" }));
         }
 
         [Fact]
@@ -143,16 +145,16 @@ namespace Launcher.Tests
         public async Task RemovingTheGameAsksFirst()
         {
             var vm = new GameViewModel(window, gamesService, settingsService, Games.Diablo2);
-            WriteGameFile("Save\\hero.d2s", "hero");
+            WriteGameFile("Save\\Old\\hero.d2s", "hero");
 
             window.Answer = ContentDialogResult.None;
             await vm.DeletarJogoCommand.ExecuteAsync(null);
-            Assert.True(File.Exists(GamePath("Save\\hero.d2s")));
+            Assert.True(File.Exists(GamePath("Save\\Old\\hero.d2s")));
 
             window.Answer = ContentDialogResult.Secondary;
             await vm.DeletarJogoCommand.ExecuteAsync(null);
-            Assert.False(File.Exists(GamePath("Save\\hero.d2s")));
-            Assert.False(Directory.Exists(GamePath("Save")));
+            Assert.False(Directory.Exists(GameDirectory));
+            Assert.Equal(Status.Instalar, vm.Status);
         }
 
         [Fact]
@@ -206,6 +208,7 @@ namespace Launcher.Tests
             Assert.False(File.Exists(GamePath("Setup.exe")));
             Assert.False(File.Exists(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "outside.txt")));
 
+            Assert.False(await ChecarUpdate(false, true, "1.0", setup));
             await ChecarUpdate(true, true, "1.0", setup);
             Assert.Equal("setup", File.ReadAllText(GamePath("Setup.exe")));
         }

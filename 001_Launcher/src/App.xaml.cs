@@ -86,7 +86,7 @@ namespace Launcher
 
             if (File.Exists(depPath))
             {
-                var p = new Process();
+                using var p = new Process();
                 var pi = p.StartInfo;
                 pi.CreateNoWindow = true;
                 pi.WindowStyle = ProcessWindowStyle.Hidden;

@@ -16,6 +16,7 @@ namespace Launcher.Core.Services
     {
         private readonly Downloader.DownloadService downloader;
         private GamesUpdate games;
+        private bool falhou;
 
 
         public DownloadService()
@@ -54,10 +55,12 @@ namespace Launcher.Core.Services
         }
 
         /// <summary>
-        /// Resets the progress fields after each file so the next file starts from a blank display.
+        /// Resets the progress fields after each file so the next file starts from a blank display,
+        /// and notes a download that failed or was cancelled.
         /// </summary>
         private void OnDownloadFileCompleted(object sender, AsyncCompletedEventArgs e)
         {
+            falhou |= e.Error != null || e.Cancelled;
             games.IsDownload = false;
             games.Completo = 0;
             games.Download = games.File = string.Empty;
@@ -99,6 +102,7 @@ namespace Launcher.Core.Services
             {
                 // Files are downloaded one at a time. The shared progress object follows whichever
                 // file is current.
+                falhou = false;
                 foreach (var file in arquivos)
                 {
                     var output = pathGame + file.Arquivo;
@@ -125,14 +129,13 @@ namespace Launcher.Core.Services
                     }
                 }
 
-                // Download mode returns true once the loop ends, whatever the individual downloads
-                // produced.
-                return true;
+                // Download mode returns false when any download failed or was cancelled.
+                return !falhou;
             }
 
             // Check mode downloads nothing. It returns false at the first file that is missing or
             // changed, and true when every listed file matches or the list is empty.
-            foreach (var file in arquivos.Where(x => !install && !x.OnlyInInstall))
+            foreach (var file in arquivos)
             {
                 if (!IsInsideGameDirectory(pathGame, pathGame + file.Arquivo))
                 {

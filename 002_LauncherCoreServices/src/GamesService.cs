@@ -140,7 +140,7 @@ namespace Launcher.Core.Services
 
             if (Directory.Exists(PathConstants.GetDirectoryGame(game)) && File.Exists(nameGame))
             {
-                var process = new Process()
+                using var process = new Process()
                 {
                     StartInfo =
                         {
@@ -160,7 +160,8 @@ namespace Launcher.Core.Services
             string codigoBeta,
             dynamic ucBlock)
         {
-            var resposta = await new HttpClient().GetStringAsync(LinkConstants.FileNameBeta(game));
+            using var httpClient = new HttpClient();
+            var resposta = await httpClient.GetStringAsync(LinkConstants.FileNameBeta(game));
 
             var gamesBeta = JsonConvert.DeserializeObject<List<BetaViewModel>>(resposta);
 
@@ -226,7 +227,8 @@ namespace Launcher.Core.Services
                         }
                     }
 
-                    foreach (var dir in directoryInfo.GetDirectories("*", SearchOption.AllDirectories))
+                    // Deepest folders first, so each is empty when deleted, and the game folder last.
+                    foreach (var dir in directoryInfo.GetDirectories("*", SearchOption.AllDirectories).OrderByDescending(x => x.FullName.Length).Append(directoryInfo))
                     {
                         try
                         {

@@ -7,6 +7,7 @@ using System;
 using System.Diagnostics;
 using System.IO;
 using System.Linq;
+using System.Text.RegularExpressions;
 using System.Threading.Tasks;
 using System.Windows;
 using System.Windows.Controls;
@@ -66,7 +67,7 @@ namespace Launcher.View.Pages
                     }
 
                     success = await vm.gamesService.ChecarUpdate(Games.Diablo2, vm.Update, true, new Bloqueio(), instalar);
-                    vm.Status = success == true ? Status.Jogar : vm.Status;
+                    vm.Status = success == true ? Status.Jogar : instalar ? Status.Instalar : Status.Atualizar;
                     return;
                 }
 
@@ -165,7 +166,7 @@ namespace Launcher.View.Pages
         private void SetPastaSave()
         {
             var pathGame = Share.PathConstants.GetDirectoryGame(Games.Diablo2) + "Save\\";
-            RegistryKey key = Registry.CurrentUser.OpenSubKey(@"Software\Blizzard Entertainment\Diablo II", true);
+            using RegistryKey key = Registry.CurrentUser.OpenSubKey(@"Software\Blizzard Entertainment\Diablo II", true);
 
             if (key != null)
             {
@@ -208,16 +209,16 @@ namespace Launcher.View.Pages
         {
             var pathGame = PathConstants.GetDirectoryGame(Games.Diablo2) ?? "";
 
-            RegistryKey key = Registry.CurrentUser.OpenSubKey(@"Software\Blizzard Entertainment\Diablo II", true);
+            using RegistryKey key = Registry.CurrentUser.OpenSubKey(@"Software\Blizzard Entertainment\Diablo II", true);
 
             if (key != null)
             {
                 var oldPath = key.GetValue("Save Path");
                 if (oldPath != null)
                 {
-                    // Removes every "Save" in the path, e.g. C:\Games\D2\Save\ becomes
+                    // Removes the closing "Save" folder of the path, e.g. C:\Games\D2\Save\ becomes
                     // C:\Games\D2\.
-                    var oldPathString = oldPath.ToString().Replace("Save", string.Empty);
+                    var oldPathString = Regex.Replace(oldPath.ToString(), @"Save\\?$", string.Empty);
 
                     if (Directory.Exists(oldPathString))
                     {
