@@ -53,18 +53,18 @@ namespace Launcher.Core.Services
 
             var mensagemUpdate = File.ReadAllText(pathUpdate);
 
-            var gateway = JsonConvert.DeserializeObject<FilesUpdateViewModel>(mensagemUpdate);
+            var filesUpdate = JsonConvert.DeserializeObject<FilesUpdateViewModel>(mensagemUpdate);
 
-            settings.Versao = gateway.Versao;
+            settings.Versao = filesUpdate.Versao;
 
-            var (versao, versaoBloqueada) = await BloquearVersaoBeta(game, gateway.Versao, settings.CodigoBeta, ucBlock);
+            var (versao, versaoBloqueada) = await BloquearVersaoBeta(game, filesUpdate.Versao, settings.CodigoBeta, ucBlock);
 
             settings.CodigoBeta = versao;
 
             settingsService.SetSettings(game, settings);
 
             if (!versaoBloqueada)
-                return await downloadService.ChecarUpdate(gateway.Arquivos, game, games, download, install);
+                return await downloadService.ChecarUpdate(filesUpdate.Arquivos, game, games, download, install);
 
             return false;
         }
@@ -83,8 +83,8 @@ namespace Launcher.Core.Services
             if (!File.Exists(pathNoticias))
                 return Enumerable.Empty<GamesNoticias>();
 
-            var mensagemUpdate = File.ReadAllText(pathNoticias);
-            return JsonConvert.DeserializeObject<IEnumerable<GamesNoticias>>(mensagemUpdate);
+            var mensagemNoticias = File.ReadAllText(pathNoticias);
+            return JsonConvert.DeserializeObject<IEnumerable<GamesNoticias>>(mensagemNoticias);
         }
 
         public IEnumerable<GamesLinks> GetLinks(Games game)
@@ -136,9 +136,9 @@ namespace Launcher.Core.Services
 
         public void RegistrarGateway(Games game)
         {
-            var nameGame = PathConstants.GetDirectoryGame(game) + "gateway.reg";
+            var pathGateway = PathConstants.GetDirectoryGame(game) + "gateway.reg";
 
-            if (Directory.Exists(PathConstants.GetDirectoryGame(game)) && File.Exists(nameGame))
+            if (Directory.Exists(PathConstants.GetDirectoryGame(game)) && File.Exists(pathGateway))
             {
                 using var process = new Process()
                 {
@@ -147,7 +147,7 @@ namespace Launcher.Core.Services
                             CreateNoWindow = true,
                             WindowStyle = ProcessWindowStyle.Hidden,
                             FileName = @"C:\Windows\regedit.exe",
-                            Arguments = "/s \"" + nameGame + "\"",
+                            Arguments = "/s \"" + pathGateway + "\"",
                         },
                 };
                 process.Start();

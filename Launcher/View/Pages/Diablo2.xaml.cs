@@ -38,8 +38,8 @@ namespace Launcher.View.Pages
             }
 
             var model = vm.settingsService.GetSettings(Games.Diablo2);
-            var diablolII = new Diablo2Settings(vm.settingsService, (Diablo2SettingsViewModel)model);
-            diablolII.ShowDialog();
+            var diablo2Settings = new Diablo2Settings(vm.settingsService, (Diablo2SettingsViewModel)model);
+            diablo2Settings.ShowDialog();
         }
 
         /// <summary>
