@@ -102,9 +102,7 @@ namespace Launcher
                 dialog.SecondaryButtonAppearance = ControlAppearance.Info;
             }
 
-            var result = await dialog.ShowAsync();
-
-            return result;
+            return await dialog.ShowAsync();
         }
 
         public void ShowMenu()
@@ -113,11 +111,11 @@ namespace Launcher
             // Items without a Tag keep their visibility.
             var settings = (LauncherSettingsViewModel)settingsService.GetSettings(Games.Launcher);
 
-            foreach (var navigationViewItem in Menu.MenuItems)
+            foreach (NavigationViewItem navigationViewItem in Menu.MenuItems)
             {
-                if (((NavigationViewItem)navigationViewItem).Tag != null)
+                if (navigationViewItem.Tag != null)
                 {
-                    ((NavigationViewItem)navigationViewItem).Visibility = settings.Games.Contains(((NavigationViewItem)navigationViewItem).Tag.ToString()) ? Visibility.Visible : Visibility.Collapsed;
+                    navigationViewItem.Visibility = settings.Games.Contains(navigationViewItem.Tag.ToString()) ? Visibility.Visible : Visibility.Collapsed;
                 }
             }
         }

@@ -95,7 +95,7 @@ namespace Launcher.Core.Services
             // Install-only files are dropped unless this is a fresh install.
             if(!install)
             {
-                arquivos = arquivos.Where(x => !install && !x.OnlyInInstall);
+                arquivos = arquivos.Where(x => !x.OnlyInInstall);
             }
 
             if (baixar)

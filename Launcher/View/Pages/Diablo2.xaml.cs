@@ -67,13 +67,13 @@ namespace Launcher.View.Pages
                     }
 
                     success = await vm.gamesService.ChecarUpdate(Games.Diablo2, vm.Update, true, new Bloqueio(), instalar);
-                    vm.Status = success == true ? Status.Jogar : instalar ? Status.Instalar : Status.Atualizar;
+                    vm.Status = success ? Status.Jogar : instalar ? Status.Instalar : Status.Atualizar;
                     return;
                 }
 
                 // A failed check sets Atualizar, so the next click takes the update branch above.
                 success = await vm.gamesService.ChecarUpdate(Games.Diablo2, vm.Update, false, new Bloqueio(), false);
-                vm.Status = success == true ? Status.Jogar : Status.Atualizar;
+                vm.Status = success ? Status.Jogar : Status.Atualizar;
 
                 if (success)
                 {
@@ -182,8 +182,7 @@ namespace Launcher.View.Pages
 
                     if (Directory.Exists(oldPathString))
                     {
-                        var array = Directory.GetFiles(oldPathString);
-                        foreach (var file in array)
+                        foreach (var file in Directory.GetFiles(oldPathString))
                         {
                             try
                             {
